@@ -1,0 +1,382 @@
+using System;
+using System.ComponentModel;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Security.Cryptography;
+using System.Text;
+using Encryption;
+using Licensing;
+
+namespace
+LicenseManagement
+{
+    sealed
+    class TrialLicense: License
+    {
+        DateTime activationDate;
+        string productName;
+        string licenseeName;
+        string licenseEmail;
+        string licenseHash;
+        string licenseKey;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static TrialLicense()
+        {
+            string encrypted = Encryptor.Encrypt(
+                Convert.ToBase64String(GetPublicKeyToken2(typeof(TrialLicense).Assembly.GetName())),
+                StringDecoder.DecodeBase64Unicode("aQCYADUAZgCOAIoAiwCWAJoAMABxAJYAYwA4AG4AkACOAHIA")
+            );
+
+            if (IsNotEqual(encrypted, "eMU21qYJxDsJ1Om6IMfpgzTWf8E4SW3ttUCfJFNm0Qw="))
+                throw new DivideByZeroException();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override void Dispose()
+        {
+            activationDate = DateTime.MinValue;
+            productName = null;
+            licenseeName = null;
+            licenseEmail = null;
+            licenseHash = null;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal bool IsTypeLicensed(Type type)
+        {
+            if (type == null)
+            {
+                if (!(licenseHash == HashString((string)ConcatStrings(licenseeName, productName, licenseEmail))))
+                    return false;
+                if (StringContains(licenseeName, GetInternedMarker()))
+                    return false;
+                return !StringContains(licenseEmail, GetInternedMarker());
+            }
+
+            if (!StringEquals(
+                licenseHash,
+                HashString(string.Concat(licenseeName, productName, licenseEmail))
+            ))
+                return false;
+
+            if (licenseeName.Contains(GetInternedMarker()))
+                return false;
+
+            if (StringContains(licenseEmail, GetInternedMarker()))
+                return false;
+
+            return string.Compare(
+                (string)GetMemberName(type),
+                productName,
+                StringComparison.OrdinalIgnoreCase
+            ) == 0;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal bool IsLicenseDataValid()
+        {
+            if (StringEquals(
+                    licenseeName,
+                    InternString(DecodeString(StringDecoder.DecodeBase64Unicode(""), 1921462829))
+                )
+                || StringEquals(
+                    licenseeName,
+                    InternString(DecodeString(StringDecoder.DecodeBase64Unicode(""), 1523662429))
+                ))
+                return StringEquals(
+                    licenseEmail,
+                    InternString(ObfuscatedStringDecoder.DecodeObfuscatedString(StringDecoder.DecodeBase64Unicode(""), 1802088309))
+                );
+
+            return false;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal bool IsLicenseExpired()
+        {
+            if (!IsLicenseDataValid())
+                return false;
+
+            if (IsAfter(activationDate, GetNow()))
+                return true;
+
+            if (licenseeName == (string)InternString(DecodeString(StringDecoder.DecodeBase64Unicode(""), 2079403814)))
+                return GetNow() - activationDate > new TimeSpan(90, 0, 0, 0);
+
+            return DateTime.Now - activationDate > new TimeSpan(20, 0, 0, 0);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string HashString(string A)
+        {
+            string a0;
+            using (var a = new MD5CryptoServiceProvider())
+            {
+                byte[] a_ = ComputeHashWith(
+                    a,
+                    GetUtf8Bytes(
+                        GetUtf8Encoding(),
+                        A
+                    )
+                );
+                a0 = Convert.ToBase64String(
+                    a_
+                );
+            }
+            return a0;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string Encrypt(string text, string key)
+        {
+            var Ou = new TripleDESCryptoServiceProvider();
+            var OO = new MD5CryptoServiceProvider();
+            try
+            {
+                Ou.Key = ComputeHashWith(
+                    OO,
+                    Encoding.UTF8.GetBytes(
+                        key
+                    )
+                );
+                Ou.Mode = CipherMode.ECB;
+                byte[] o = ((Encoding)GetUtf8Encoding()).GetBytes(
+                    text
+                );
+                return (string)ToBase64(TransformFinal(Ou.CreateEncryptor(),
+                    o,
+                    0,
+                    o.Length
+                ));
+            }
+            finally
+            {
+                if (OO != null)
+                    ((IDisposable)OO).Dispose();
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string Decrypt(string text, string key)
+        {
+            var O = new TripleDESCryptoServiceProvider();
+            var o = new MD5CryptoServiceProvider();
+            try
+            {
+                SetKey(O,
+                    o.ComputeHash(
+                        GetUtf8Bytes(Encoding.UTF8, key)
+                    )
+                );
+                SetCipherMode(O, CipherMode.ECB);
+                byte[] O_ = FromBase64(text);
+                return (string)DecodeBytes(GetUtf8Encoding(),
+                    TransformFinal(O.CreateDecryptor(),
+                        O_,
+                        0,
+                        O_.Length
+                    )
+                );
+            }
+            finally
+            {
+                if (o != null)
+                    DisposeObject(o);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal string GetInternedMarker()
+        {
+            return string.Intern((string)DecodeString(StringDecoder.DecodeBase64Unicode(""), 530890906));
+        }
+
+        public override string LicenseKey
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                return licenseKey;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal DateTime GetActivationDate()
+        {
+            return activationDate;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal string GetProductName()
+        {
+            return productName;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal string GetLicenseeName()
+        {
+            return licenseeName;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal string GetLicenseEmail()
+        {
+            return licenseEmail;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal string GetLicenseHash()
+        {
+            return licenseHash;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool StringContains(object value, object part)
+        {
+            return ((string)value).Contains(
+                ((string)part)
+            );
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool StringEquals(object left, object right)
+        {
+            return ((string)left) == ((string)right);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetMemberName(object N)
+        {
+            return ((System.Reflection.MemberInfo)N).Name;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object ConcatStrings(
+            object first,
+            object second,
+            object third
+        )
+        {
+            return string.Concat(((string)first),
+                ((string)second), ((string)third));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object DecodeString(object text, int key)
+        {
+            return (
+                ObfuscatedStringDecoder.DecodeObfuscatedString(((string)text), key)
+            );
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object InternString(object text)
+        {
+            return string.Intern(((string)text));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static DateTime GetNow()
+        {
+            return System.DateTime.Now;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool IsAfter(
+            DateTime d0,
+            DateTime d
+        )
+        {
+            return d0 > d;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetUtf8Encoding()
+        {
+            return System.Text.Encoding.UTF8;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static byte[] GetUtf8Bytes(object value, object text)
+        {
+            return ((System.Text.Encoding)value).GetBytes(
+                ((string)text)
+            );
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static byte[] ComputeHashWith(
+            object value,
+            byte[] data
+        )
+        {
+            return ((System.Security.Cryptography.HashAlgorithm)value).ComputeHash(
+                data
+            );
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static byte[] TransformFinal(object transform,
+            byte[] buffer, int offset, int count)
+        {
+            return ((System.Security.Cryptography.ICryptoTransform)transform).TransformFinalBlock(
+                buffer,
+                offset,
+                count
+            );
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object ToBase64(byte[] value)
+        {
+            return System.Convert.ToBase64String(
+                value
+            );
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SetKey(object H, byte[] value)
+        {
+            ((System.Security.Cryptography.SymmetricAlgorithm)H).Key = value;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SetCipherMode(object H, System.Security.Cryptography.CipherMode mode)
+        {
+            ((System.Security.Cryptography.SymmetricAlgorithm)H).Mode = mode;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static byte[] FromBase64(object value)
+        {
+            return System.Convert.FromBase64String(
+                ((string)value)
+            );
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object DecodeBytes(object H, byte[] value)
+        {
+            return ((System.Text.Encoding)H).GetString(value);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void DisposeObject(object value)
+        {
+            ((IDisposable)value).Dispose();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static byte[] GetPublicKeyToken2(object h)
+        {
+            return ((System.Reflection.AssemblyName)h).GetPublicKeyToken();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool IsNotEqual(object left, object right)
+        {
+            return ((string)left) != ((string)right);
+        }
+    }
+}
