@@ -2,6 +2,8 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Microsoft.Win32;
+using LicenseManagement;
+using TrialNotice;
 
 public sealed class TelsaNexLicenseManager
 {
@@ -35,20 +37,20 @@ public sealed class TelsaNexLicenseManager
 
     public static void XSAD(IComponent component, object license)
     {
-        OSSkinLicense l = license as OSSkinLicense;
+        TrialLicense l = license as TrialLicense;
         if (l == null)
         {
             return;
         }
-        LicenseDialog dg = new LicenseDialog(l);
+        TrialNoticeForm dg = new TrialNoticeForm(l);
 
         try
         {
             if (dg.ShowDialog() == DialogResult.OK)
             {
-                if (dg.GetLicense() != null)
+                if (dg.LicenseKey() != null)
                 {
-                    l = (OSSkinLicense)dg.GetLicense();
+                    l = (TrialLicense)dg.LicenseKey();
                     CacheLicense(component, l);
                 }
             }
@@ -64,14 +66,14 @@ public sealed class TelsaNexLicenseManager
 
     public static bool XIT(object comoponent)
     {
-        OSSkinLicense l = comoponent as OSSkinLicense;
-        return l != null && l.IsTrial();
+        TrialLicense l = comoponent as TrialLicense;
+        return l != null && l.IsLicenseDataValid();
     }
 
     public static bool XIE(object comoponent)
     {
-        OSSkinLicense l = comoponent as OSSkinLicense;
-        return l != null && l.IsExpired();
+        TrialLicense l = comoponent as TrialLicense;
+        return l != null && l.IsLicenseExpired();
     }
 
     private static License LoadLicense(LicenseContext context, Type type, object instance, bool allowExceptions)
@@ -85,18 +87,18 @@ public sealed class TelsaNexLicenseManager
             return new SimpleLicense();
         }
 
-        var l = new OSSkinLicense(savedLicenseKey);
-        if (!l.IsValid())
+        var l = new TrialLicense(savedLicenseKey);
+        if (!l.IsTypeLicensed(null))
         {
             MessageBox.Show(string.Format("The license for {0} is invaild, Please visit the component vendor to purchase a license.", type.Name));
             return new SimpleLicense();
         }
-        if (l.IsExpired())
+        if (l.IsLicenseExpired())
         {
-            MessageBox.Show(string.Format(StringDecoder.Decode("VABoAGUAIABlAHYAYQBsAHUAYQB0AGkAbwBuACAAbABpAGMAZQBuAHMAZQAgAGYAbwByACAAewAwAH0AIABoAGEAcwAgAG4AbwB3ACAAZQB4AHAAaQByAGUAZAAsACAAUABsAGUAYQBzAGUAIAB2AGkAcwBpAHQAIAB0AGgAZQAgAGMAbwBtAHAAbwBuAGUAbgB0ACAAdgBlAG4AZABvAHIAIAB0AG8AIABwAHUAcgBjAGgAYQBzAGUAIABhACAAbABpAGMAZQBuAHMAZQAuAA=="), type.Name));
+            MessageBox.Show(string.Format(StringDecoder.DecodeBase64Unicode("VABoAGUAIABlAHYAYQBsAHUAYQB0AGkAbwBuACAAbABpAGMAZQBuAHMAZQAgAGYAbwByACAAewAwAH0AIABoAGEAcwAgAG4AbwB3ACAAZQB4AHAAaQByAGUAZAAsACAAUABsAGUAYQBzAGUAIAB2AGkAcwBpAHQAIAB0AGgAZQAgAGMAbwBtAHAAbwBuAGUAbgB0ACAAdgBlAG4AZABvAHIAIAB0AG8AIABwAHUAcgBjAGgAYQBzAGUAIABhACAAbABpAGMAZQBuAHMAZQAuAA=="), type.Name));
             return new SimpleLicense();
         }
-        if (l.IsTrial())
+        if (l.IsLicenseDataValid())
         {
             MessageBox.Show(string.Format("This application is using an unregistered trial version of {0}", type.Name), "");
         }
@@ -112,7 +114,7 @@ public sealed class TelsaNexLicenseManager
         var key = (RegistryKey)GetKeyCurrent();
         try
         {
-            OSSkinLicense l = null;
+            TrialLicense l = null;
             if (key == null)
             {
                 MessageBox.Show(string.Format("The license for {0} is not installed, Please visit the component vendor to purchase a license.", type.Name));
@@ -126,20 +128,20 @@ public sealed class TelsaNexLicenseManager
 
             if (key.GetValue(REG_KEY_NAME) != null)
             {
-                l = new OSSkinLicense((string)key.GetValue(REG_KEY_NAME));
+                l = new TrialLicense((string)key.GetValue(REG_KEY_NAME));
             }
             else if (key.GetValue(REG_VAL_NAME) != null)
             {
                 var value = (string)key.GetValue(REG_VAL_NAME);
-                if (value == StringDecoder.Decode("SQBOAFMAVABBAEwATAA="))
+                if (value == StringDecoder.DecodeBase64Unicode("SQBOAFMAVABBAEwATAA="))
                 {
-                    l = new OSSkinLicense(type);
+                    l = new TrialLicense(type);
                     key.SetValue(REG_VAL_NAME, l.LicenseKey);
                 }
-                l = new OSSkinLicense((string)key.GetValue(REG_VAL_NAME));
+                l = new TrialLicense((string)key.GetValue(REG_VAL_NAME));
             }
 
-            if (l == null || !l.IsValid())
+            if (l == null || !l.IsTypeLicensed(null))
             {
                 MessageBox.Show(string.Format("The license for {0} is invaild, Please visit the component vendor to purchase a license.", type.Name));
                 return null;
@@ -172,18 +174,18 @@ public sealed class TelsaNexLicenseManager
                     {
                         legacyLicensees = new string[]
                         {
-                            StringDecoder.Decode("QQBYAFMAWQBTACAAVABFAEMASABOAE8ATABPAEcASQBFAFMA"),
-                            StringDecoder.Decode("RABJAEUAVABNAEEAUgAgAFYATwBHAEUATAA="),
-                            StringDecoder.Decode("QwBIAFIASQBTACAAUwBQAEUAVABUAE0AQQBOAE4A"),
-                            StringDecoder.Decode("VgBJAEMARQBOAFQARQAgAFIAQQBNAE8ATgAgAFIATwBDAEEAIABDAEEATgBUAEkATgA="),
-                            StringDecoder.Decode("QwBIAFIASQBTACAAUABBAEMARQA="),
-                            StringDecoder.Decode("RABBAE4ASQBFAEwAIABPACcAUwBVAEwATABJAFYAQQBOAA=="),
-                            StringDecoder.Decode("QQAgAFYARQBSAEsAVQBJAEwA")
+                            StringDecoder.DecodeBase64Unicode("QQBYAFMAWQBTACAAVABFAEMASABOAE8ATABPAEcASQBFAFMA"),
+                            StringDecoder.DecodeBase64Unicode("RABJAEUAVABNAEEAUgAgAFYATwBHAEUATAA="),
+                            StringDecoder.DecodeBase64Unicode("QwBIAFIASQBTACAAUwBQAEUAVABUAE0AQQBOAE4A"),
+                            StringDecoder.DecodeBase64Unicode("VgBJAEMARQBOAFQARQAgAFIAQQBNAE8ATgAgAFIATwBDAEEAIABDAEEATgBUAEkATgA="),
+                            StringDecoder.DecodeBase64Unicode("QwBIAFIASQBTACAAUABBAEMARQA="),
+                            StringDecoder.DecodeBase64Unicode("RABBAE4ASQBFAEwAIABPACcAUwBVAEwATABJAFYAQQBOAA=="),
+                            StringDecoder.DecodeBase64Unicode("QQAgAFYARQBSAEsAVQBJAEwA")
                         };
                     }
                     if (Array.IndexOf(legacyLicensees, owner) >= 0)
                     {
-                        OSSkinLicense license = new OSSkinLicense((string)reader.GetSerial(), (string)reader.GetOwner(), (string)reader.GetEdition());
+                        TrialLicense license = new TrialLicense((string)reader.GetSerial(), (string)reader.GetOwner(), (string)reader.GetEdition());
                         try
                         {
                             key.SetValue(REG_KEY_NAME, license.LicenseKey);
@@ -210,7 +212,7 @@ public sealed class TelsaNexLicenseManager
         key.Flush();
     }
 
-    private static void CacheLicense(IComponent component, OSSkinLicense license)
+    private static void CacheLicense(IComponent component, TrialLicense license)
     {
         var key = (RegistryKey)GetKeyCurrent();
         try
@@ -240,7 +242,7 @@ public sealed class TelsaNexLicenseManager
         if (ret == null)
         {
             ret = Registry.CurrentUser.CreateSubKey(key);
-            ret.SetValue(REG_VAL_NAME, StringDecoder.Decode("SQBOAFMAVABBAEwATAA="));
+            ret.SetValue(REG_VAL_NAME, StringDecoder.DecodeBase64Unicode("SQBOAFMAVABBAEwATAA="));
         }
 
         return ret;
@@ -250,13 +252,13 @@ public sealed class TelsaNexLicenseManager
     internal static object InvokeLoadLicense(Object context, Type type, Object instance, Boolean boolean) { return LoadLicense((LicenseContext)context, type, instance, boolean); }
     internal static object InvokeGetLicenseDetails(Object context, Type type, Object instance, Boolean boolean) { return GetLicenseDetails((LicenseContext)context, type, instance, boolean); }
     internal static DialogResult ShowDialog(Object form) { return ((Form)form).ShowDialog();}
-    internal static Object GetLicense(Object license_dialog) { return ((LicenseDialog)license_dialog).GetLicense(); }
-    internal static void CacheLicense(Object target, Object license) { CacheLicense((IComponent)target, (OSSkinLicense)license); }
+    internal static Object GetLicense(Object license_dialog) { return ((TrialNoticeForm)license_dialog).LicenseKey(); }
+    internal static void CacheLicense(Object target, Object license) { CacheLicense((IComponent)target, (TrialLicense)license); }
     internal static void Dispose(Object disposeobject) { ((IDisposable)disposeobject).Dispose();}
-    internal static bool IsTrial(Object license) { return ((OSSkinLicense)license).IsTrial(); }
-    internal static bool IsExpired(Object license) { return ((OSSkinLicense)license).IsExpired();}
+    internal static bool IsTrial(Object license) { return ((TrialLicense)license).IsLicenseDataValid(); }
+    internal static bool IsExpired(Object license) { return ((TrialLicense)license).IsLicenseExpired();}
     internal static object GetSavedLicenseKey(Object context, Type type, Object assembly) { return ((LicenseContext)context).GetSavedLicenseKey(type, (System.Reflection.Assembly)assembly); }
-    internal static bool IsValid(Object license) { return ((OSSkinLicense)license).IsValid(); }
+    internal static bool IsValid(Object license) { return ((TrialLicense)license).IsTypeLicensed(null); }
     internal static Object GetName(Object memberInfoObject) { return ((System.Reflection.MemberInfo)memberInfoObject).Name;}
     internal static object Format(Object form, Object msg) { return String.Format((String)form, msg); }
     internal static DialogResult ShowMessage(Object text, Object caption) { return MessageBox.Show((String)text, (String)caption);}

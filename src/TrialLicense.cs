@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
@@ -30,6 +31,64 @@ LicenseManagement
 
             if (IsNotEqual(encrypted, "eMU21qYJxDsJ1Om6IMfpgzTWf8E4SW3ttUCfJFNm0Qw="))
                 throw new DivideByZeroException();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal TrialLicense(string licenseKey)
+        {
+            this.licenseKey = licenseKey;
+            string[] fields;
+            try
+            {
+                fields = Decrypt(licenseKey, GetPassphrase()).Split('\n');
+            }
+            catch (FormatException)
+            {
+                return;
+            }
+            catch (CryptographicException)
+            {
+                return;
+            }
+            if (fields.Length != 5)
+                return;
+
+            activationDate = new DateTime(long.Parse(fields[0], CultureInfo.InvariantCulture));
+            productName = fields[1];
+            licenseeName = fields[2];
+            licenseEmail = fields[3];
+            licenseHash = fields[4];
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal TrialLicense(Type type)
+            : this(
+                GetNow(),
+                type.Name,
+                (string)InternString(DecodeString(StringDecoder.DecodeBase64Unicode(""), 1921462829)),
+                (string)InternString(ObfuscatedStringDecoder.DecodeObfuscatedString(StringDecoder.DecodeBase64Unicode(""), 1802088309))
+            )
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal TrialLicense(string serial, string owner, string edition)
+            : this(GetNow(), edition, owner, serial)
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private TrialLicense(DateTime activated, string product, string licensee, string email)
+        {
+            activationDate = activated;
+            productName = product;
+            licenseeName = licensee;
+            licenseEmail = email;
+            licenseHash = HashString(string.Concat(licensee, product, email));
+            licenseKey = Encrypt(
+                string.Join("\n", activated.Ticks.ToString(CultureInfo.InvariantCulture), product, licensee, email, licenseHash),
+                GetPassphrase()
+            );
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -190,6 +249,12 @@ LicenseManagement
         internal string GetInternedMarker()
         {
             return string.Intern((string)DecodeString(StringDecoder.DecodeBase64Unicode(""), 530890906));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static string GetPassphrase()
+        {
+            return (string)DecodeString(StringDecoder.DecodeBase64Unicode(""), 1136257243);
         }
 
         public override string LicenseKey

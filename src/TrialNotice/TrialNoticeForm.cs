@@ -13,6 +13,14 @@ namespace TrialNotice
     internal sealed partial class TrialNoticeForm : Form
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
+        internal TrialNoticeForm(TrialLicense license)
+        {
+            this.license = license;
+            InitializeComponent();
+            UpdateStatus();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
         private void LicensingLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             Process.Start("https://licensing.example/");
