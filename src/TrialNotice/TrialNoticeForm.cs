@@ -35,12 +35,12 @@ namespace TrialNotice
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void UnlockButton_Click(object sender, EventArgs e)
         {
-            using (h.LicenseDialog dialog = new h.LicenseDialog(this.license))
+            using (LicenseDialog dialog = new LicenseDialog(this.license))
             {
                 dialog.ShowDialog();
-                if (GetEnteredKey(dialog) != null)
+                if (GetEnteredLicense(dialog) != null)
                 {
-                    this.unlockedLicense = dialog.hk();
+                    this.unlockedLicense = dialog.GetEnteredLicense();
                     SetDialogResult(this, DialogResult.OK);
                     this.Close();
                 }
@@ -254,9 +254,9 @@ namespace TrialNotice
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetEnteredKey(object dialog)
+        internal static object GetEnteredLicense(object dialog)
         {
-            return ((h.LicenseDialog) dialog).hk();
+            return ((LicenseDialog) dialog).GetEnteredLicense();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

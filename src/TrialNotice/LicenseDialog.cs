@@ -1,4 +1,4 @@
-namespace h
+namespace TrialNotice
 {
     using System.Drawing;
     using System.Windows.Forms;
@@ -42,7 +42,7 @@ namespace h
         }
 
         // The licence of the entered key after OK, when it is valid; otherwise null.
-        internal TrialLicense hk()
+        internal TrialLicense GetEnteredLicense()
         {
             if (this.DialogResult != DialogResult.OK)
             {
