@@ -48,9 +48,9 @@ public sealed class TelsaNexLicenseManager
         {
             if (dg.ShowDialog() == DialogResult.OK)
             {
-                if (dg.LicenseKey() != null)
+                if (dg.GetUnlockedLicense() != null)
                 {
-                    l = (TrialLicense)dg.LicenseKey();
+                    l = dg.GetUnlockedLicense();
                     CacheLicense(component, l);
                 }
             }
@@ -252,7 +252,7 @@ public sealed class TelsaNexLicenseManager
     internal static object InvokeLoadLicense(Object context, Type type, Object instance, Boolean boolean) { return LoadLicense((LicenseContext)context, type, instance, boolean); }
     internal static object InvokeGetLicenseDetails(Object context, Type type, Object instance, Boolean boolean) { return GetLicenseDetails((LicenseContext)context, type, instance, boolean); }
     internal static DialogResult ShowDialog(Object form) { return ((Form)form).ShowDialog();}
-    internal static Object GetLicense(Object license_dialog) { return ((TrialNoticeForm)license_dialog).LicenseKey(); }
+    internal static Object GetLicense(Object noticeForm) { return ((TrialNoticeForm)noticeForm).GetUnlockedLicense(); }
     internal static void CacheLicense(Object target, Object license) { CacheLicense((IComponent)target, (TrialLicense)license); }
     internal static void Dispose(Object disposeobject) { ((IDisposable)disposeobject).Dispose();}
     internal static bool IsTrial(Object license) { return ((TrialLicense)license).IsLicenseDataValid(); }

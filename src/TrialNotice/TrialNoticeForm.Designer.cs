@@ -172,7 +172,7 @@ namespace TrialNotice
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal TrialLicense LicenseKey()
+        internal TrialLicense GetUnlockedLicense()
         {
             return this.unlockedLicense;
         }
