@@ -61,7 +61,7 @@ namespace TrialNotice
             {
                 return;
             }
-            if (IsRegistered(this.license))
+            if (IsExpired(this.license))
             {
                 this.expirationLabel.Text = string.Format(string.Intern(ObfuscatedStringDecoder.DecodeObfuscatedString(StringDecoder.DecodeBase64Unicode(""), 1880898233)), new object[0]);
                 this.statusLabel.Visible = false;
@@ -266,7 +266,7 @@ namespace TrialNotice
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static bool IsRegistered(object license)
+        internal static bool IsExpired(object license)
         {
             return ((TrialLicense) license).IsLicenseExpired();
         }
