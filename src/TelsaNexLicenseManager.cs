@@ -64,15 +64,15 @@ public sealed class TelsaNexLicenseManager
         }
     }
 
-    public static bool XIT(object comoponent)
+    public static bool XIT(object license)
     {
-        TrialLicense l = comoponent as TrialLicense;
+        TrialLicense l = license as TrialLicense;
         return l != null && l.IsLicenseDataValid();
     }
 
-    public static bool XIE(object comoponent)
+    public static bool XIE(object license)
     {
-        TrialLicense l = comoponent as TrialLicense;
+        TrialLicense l = license as TrialLicense;
         return l != null && l.IsLicenseExpired();
     }
 
@@ -249,24 +249,24 @@ public sealed class TelsaNexLicenseManager
     }
 
     internal static LicenseUsageMode GetUsageMode(Object context) { return ((LicenseContext)context).UsageMode; }
-    internal static object InvokeLoadLicense(Object context, Type type, Object instance, Boolean boolean) { return LoadLicense((LicenseContext)context, type, instance, boolean); }
-    internal static object InvokeGetLicenseDetails(Object context, Type type, Object instance, Boolean boolean) { return GetLicenseDetails((LicenseContext)context, type, instance, boolean); }
+    internal static object InvokeLoadLicense(Object context, Type type, Object instance, Boolean allowExceptions) { return LoadLicense((LicenseContext)context, type, instance, allowExceptions); }
+    internal static object InvokeGetLicenseDetails(Object context, Type type, Object instance, Boolean allowExceptions) { return GetLicenseDetails((LicenseContext)context, type, instance, allowExceptions); }
     internal static DialogResult ShowDialog(Object form) { return ((Form)form).ShowDialog();}
     internal static Object GetLicense(Object noticeForm) { return ((TrialNoticeForm)noticeForm).GetUnlockedLicense(); }
     internal static void CacheLicense(Object target, Object license) { CacheLicense((IComponent)target, (TrialLicense)license); }
-    internal static void Dispose(Object disposeobject) { ((IDisposable)disposeobject).Dispose();}
+    internal static void Dispose(Object disposable) { ((IDisposable)disposable).Dispose();}
     internal static bool IsTrial(Object license) { return ((TrialLicense)license).IsLicenseDataValid(); }
     internal static bool IsExpired(Object license) { return ((TrialLicense)license).IsLicenseExpired();}
     internal static object GetSavedLicenseKey(Object context, Type type, Object assembly) { return ((LicenseContext)context).GetSavedLicenseKey(type, (System.Reflection.Assembly)assembly); }
     internal static bool IsValid(Object license) { return ((TrialLicense)license).IsTypeLicensed(null); }
     internal static Object GetName(Object memberInfoObject) { return ((System.Reflection.MemberInfo)memberInfoObject).Name;}
-    internal static object Format(Object form, Object msg) { return String.Format((String)form, msg); }
+    internal static object Format(Object format, Object argument) { return String.Format((String)format, argument); }
     internal static DialogResult ShowMessage(Object text, Object caption) { return MessageBox.Show((String)text, (String)caption);}
     internal static DialogResult ShowMessage(Object text) { return MessageBox.Show((String)text);}
     internal static object GetCurrentKey() { return GetKeyCurrent(); }
-    internal static object GetValue(Object rk, Object sr) { return ((RegistryKey)rk).GetValue((String)sr); }
+    internal static object GetValue(Object key, Object name) { return ((RegistryKey)key).GetValue((String)name); }
     internal static void ConvertLegacyLicense(Object key) { ConvertLegacyLicense((RegistryKey)key);}
-    internal static bool AreEqual(Object sr, Object sr1) { return (String)sr == (String)sr1;}
+    internal static bool AreEqual(Object first, Object second) { return (String)first == (String)second;}
     internal static Object GetLicenseKey(Object license) { return ((License)license).LicenseKey; }
     internal static void SetValue(Object key, Object keyname, Object value) { ((RegistryKey)key).SetValue((String)keyname, value);}
     internal static void SetSavedLicenseKey(Object context, Type type, Object license) { ((LicenseContext)context).SetSavedLicenseKey(type, (String)license); }
@@ -274,9 +274,9 @@ public sealed class TelsaNexLicenseManager
     internal static Object GetLegacyOwner(Object reader) { return ((LegacyLicenseReader)reader).GetOwner(); }
     internal static Object GetLegacySerial(Object reader) { return ((LegacyLicenseReader)reader).GetSerial(); }
     internal static Object GetLegacyEdition(Object reader) { return ((LegacyLicenseReader)reader).GetEdition(); }
-    internal static void DeleteValue(Object key, Object licenserefname, Boolean boolean) { ((RegistryKey)key).DeleteValue((String)licenserefname, boolean); }
+    internal static void DeleteValue(Object key, Object name, Boolean throwOnMissingValue) { ((RegistryKey)key).DeleteValue((String)name, throwOnMissingValue); }
     internal static void Flush(Object key) { ((RegistryKey)key).Flush(); }
     internal static Object GetCurrentContext() { return LicenseManager.CurrentContext; }
-    internal static Object OpenSubKey(Object rk, Object roothk_names, Boolean boolean) { return ((RegistryKey)rk).OpenSubKey((String)roothk_names, boolean);}
-    internal static Object CreateSubKey(Object rk, Object sr) { return ((RegistryKey)rk).CreateSubKey((String)sr);}
+    internal static Object OpenSubKey(Object key, Object name, Boolean writable) { return ((RegistryKey)key).OpenSubKey((String)name, writable);}
+    internal static Object CreateSubKey(Object key, Object name) { return ((RegistryKey)key).CreateSubKey((String)name);}
 }
