@@ -167,81 +167,81 @@ LicenseManagement
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string HashString(string A)
+        private string HashString(string text)
         {
-            string a0;
-            using (var a = new MD5CryptoServiceProvider())
+            string result;
+            using (var md5 = new MD5CryptoServiceProvider())
             {
-                byte[] a_ = ComputeHashWith(
-                    a,
+                byte[] hash = ComputeHashWith(
+                    md5,
                     GetUtf8Bytes(
                         GetUtf8Encoding(),
-                        A
+                        text
                     )
                 );
-                a0 = Convert.ToBase64String(
-                    a_
+                result = Convert.ToBase64String(
+                    hash
                 );
             }
-            return a0;
+            return result;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string Encrypt(string text, string key)
         {
-            var Ou = new TripleDESCryptoServiceProvider();
-            var OO = new MD5CryptoServiceProvider();
+            var tripleDes = new TripleDESCryptoServiceProvider();
+            var md5 = new MD5CryptoServiceProvider();
             try
             {
-                Ou.Key = ComputeHashWith(
-                    OO,
+                tripleDes.Key = ComputeHashWith(
+                    md5,
                     Encoding.UTF8.GetBytes(
                         key
                     )
                 );
-                Ou.Mode = CipherMode.ECB;
-                byte[] o = ((Encoding)GetUtf8Encoding()).GetBytes(
+                tripleDes.Mode = CipherMode.ECB;
+                byte[] bytes = ((Encoding)GetUtf8Encoding()).GetBytes(
                     text
                 );
-                return (string)ToBase64(TransformFinal(Ou.CreateEncryptor(),
-                    o,
+                return (string)ToBase64(TransformFinal(tripleDes.CreateEncryptor(),
+                    bytes,
                     0,
-                    o.Length
+                    bytes.Length
                 ));
             }
             finally
             {
-                if (OO != null)
-                    ((IDisposable)OO).Dispose();
+                if (md5 != null)
+                    ((IDisposable)md5).Dispose();
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private string Decrypt(string text, string key)
         {
-            var O = new TripleDESCryptoServiceProvider();
-            var o = new MD5CryptoServiceProvider();
+            var tripleDes = new TripleDESCryptoServiceProvider();
+            var md5 = new MD5CryptoServiceProvider();
             try
             {
-                SetKey(O,
-                    o.ComputeHash(
+                SetKey(tripleDes,
+                    md5.ComputeHash(
                         GetUtf8Bytes(Encoding.UTF8, key)
                     )
                 );
-                SetCipherMode(O, CipherMode.ECB);
-                byte[] O_ = FromBase64(text);
+                SetCipherMode(tripleDes, CipherMode.ECB);
+                byte[] bytes = FromBase64(text);
                 return (string)DecodeBytes(GetUtf8Encoding(),
-                    TransformFinal(O.CreateDecryptor(),
-                        O_,
+                    TransformFinal(tripleDes.CreateDecryptor(),
+                        bytes,
                         0,
-                        O_.Length
+                        bytes.Length
                     )
                 );
             }
             finally
             {
-                if (o != null)
-                    DisposeObject(o);
+                if (md5 != null)
+                    DisposeObject(md5);
             }
         }
 
@@ -311,9 +311,9 @@ LicenseManagement
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetMemberName(object N)
+        internal static object GetMemberName(object member)
         {
-            return ((System.Reflection.MemberInfo)N).Name;
+            return ((System.Reflection.MemberInfo)member).Name;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -349,11 +349,11 @@ LicenseManagement
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool IsAfter(
-            DateTime d0,
-            DateTime d
+            DateTime date,
+            DateTime other
         )
         {
-            return d0 > d;
+            return date > other;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -363,20 +363,20 @@ LicenseManagement
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static byte[] GetUtf8Bytes(object value, object text)
+        internal static byte[] GetUtf8Bytes(object encoding, object text)
         {
-            return ((System.Text.Encoding)value).GetBytes(
+            return ((System.Text.Encoding)encoding).GetBytes(
                 ((string)text)
             );
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static byte[] ComputeHashWith(
-            object value,
+            object algorithm,
             byte[] data
         )
         {
-            return ((System.Security.Cryptography.HashAlgorithm)value).ComputeHash(
+            return ((System.Security.Cryptography.HashAlgorithm)algorithm).ComputeHash(
                 data
             );
         }
@@ -401,15 +401,15 @@ LicenseManagement
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetKey(object H, byte[] value)
+        internal static void SetKey(object algorithm, byte[] value)
         {
-            ((System.Security.Cryptography.SymmetricAlgorithm)H).Key = value;
+            ((System.Security.Cryptography.SymmetricAlgorithm)algorithm).Key = value;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetCipherMode(object H, System.Security.Cryptography.CipherMode mode)
+        internal static void SetCipherMode(object algorithm, System.Security.Cryptography.CipherMode mode)
         {
-            ((System.Security.Cryptography.SymmetricAlgorithm)H).Mode = mode;
+            ((System.Security.Cryptography.SymmetricAlgorithm)algorithm).Mode = mode;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -421,9 +421,9 @@ LicenseManagement
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object DecodeBytes(object H, byte[] value)
+        internal static object DecodeBytes(object encoding, byte[] value)
         {
-            return ((System.Text.Encoding)H).GetString(value);
+            return ((System.Text.Encoding)encoding).GetString(value);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -433,9 +433,9 @@ LicenseManagement
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static byte[] GetPublicKeyToken2(object h)
+        internal static byte[] GetPublicKeyToken2(object assemblyName)
         {
-            return ((System.Reflection.AssemblyName)h).GetPublicKeyToken();
+            return ((System.Reflection.AssemblyName)assemblyName).GetPublicKeyToken();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
