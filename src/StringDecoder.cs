@@ -19,8 +19,7 @@ internal class StringDecoder
     internal static string DecodeBase64Unicode(string text)
     {
         var bytes = FromBase64(text);
-        var decoded = (string)GetString2(GetUnicodeEncoding(), bytes, 0, bytes.Length);
-        return decoded;
+        return (string)GetString(GetUnicodeEncoding(), bytes, 0, bytes.Length);
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -54,7 +53,7 @@ internal class StringDecoder
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-    internal static object GetString2(object encoding, byte[] bytes, int index, int count)
+    internal static object GetString(object encoding, byte[] bytes, int index, int count)
     {
         return ((Encoding)encoding).GetString(bytes, index, count);
     }
