@@ -52,21 +52,21 @@ Licensing
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static int GetStringLength(object L)
+        internal static int GetStringLength(object text)
         {
-            return ((string)L).Length;
+            return ((string)text).Length;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static char GetCharAt(object L, int index)
+        internal static char GetCharAt(object text, int index)
         {
-            return ((string)L)[index];
+            return ((string)text)[index];
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetAssemblyName(object Q)
+        internal static object GetAssemblyName(object assembly)
         {
-            return ((Assembly)Q).GetName();
+            return ((Assembly)assembly).GetName();
         }
 
     }

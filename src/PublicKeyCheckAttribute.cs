@@ -35,15 +35,15 @@ LicenseAttributes
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetAssemblyDetails(object S)
+        internal static object GetAssemblyDetails(object assembly)
         {
-            return ((Assembly)S).GetName();
+            return ((Assembly)assembly).GetName();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static byte[] GetPublicKeyTokenBytes(object M)
+        internal static byte[] GetPublicKeyTokenBytes(object assemblyName)
         {
-            return ((AssemblyName)M).GetPublicKeyToken();
+            return ((AssemblyName)assemblyName).GetPublicKeyToken();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
